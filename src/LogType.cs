@@ -1,0 +1,8 @@
+namespace ClassSwiftLauncher;
+
+public enum LogType
+{
+    Error,
+    Warning,
+    Information
+}
