@@ -10,7 +10,7 @@ namespace ClassSwiftLauncher
 {
     internal class FileManager
     {
-        public static bool ExtractZIPWithProgress(string zipFilePath, string destinationDirectory, IProgress<float> progress = null, bool includeBaseDirectory = true)
+        public static bool ExtractZIPWithProgress(string zipFilePath, string destinationDirectory, IProgress<float> progress = null, bool includeBaseDirectory = true, bool deleteZipFileAfterExtraction = true)
         {
             bool isSuccess = true;
             try
@@ -46,7 +46,10 @@ namespace ClassSwiftLauncher
                     }
                 }
 
-                File.Delete(zipFilePath);
+                if (deleteZipFileAfterExtraction)
+                {
+                    File.Delete(zipFilePath);
+                }
             }
             catch (Exception ex)
             {

@@ -179,6 +179,7 @@ public class UpdateWindowViewModel : ViewModelBase
             LogMessage.PrintMessage(
                 $"[ViewBoardIntegration] 檢查版本時發生例外: {ex.Message}\r\n{ex.StackTrace}",
                 LogType.Error);
+            OwnerWindow.Show();
             await UpdateProgress();
         }
         finally
