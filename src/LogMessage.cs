@@ -13,9 +13,10 @@ public static class LogMessage
     {
         try
         {
+            DateTime now = DateTime.Now;
             string logFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
-            string logFile = Path.Combine(logFolder, $"{DateTime.Now:yyyyMMdd}.log");
-            string line = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} [{logType}] [{callerName}] {message}{Environment.NewLine}";
+            string logFile = Path.Combine(logFolder, $"{now:yyyyMMdd}.log");
+            string line = $"{now:yyyy-MM-dd HH:mm:ss.fff} [{logType}] [{callerName}] {message}{Environment.NewLine}";
             lock (LogLock)
             {
                 Directory.CreateDirectory(logFolder);
