@@ -46,7 +46,7 @@ namespace ClassSwiftLauncher
                     }
                 }
 
-                if (deleteZipFileAfterExtraction)
+                if (deleteZipFileAfterExtraction && isSuccess)
                 {
                     File.Delete(zipFilePath);
                 }

@@ -39,7 +39,7 @@ namespace ClassSwiftLauncher
             {
                
 
-                var response = await DownloadFileAsync(VersionFilePath);
+                using var response = await DownloadFileAsync(VersionFilePath);
                 response.EnsureSuccessStatusCode();
                 string content = await response.Content.ReadAsStringAsync();
                 dynamic versionData = JsonConvert.DeserializeObject(content);
@@ -59,7 +59,7 @@ namespace ClassSwiftLauncher
             try
             {
                 LogMessage.PrintMessage($"下載檔案位置：{downloadPath} \n 儲存檔案位置：{saveFilePath} \n 壓縮檔名稱：{zipName}", LogType.Information, nameof(DownloadZip));
-                var response = await DownloadFileAsync( downloadPath);
+                using var response = await DownloadFileAsync( downloadPath);
                 response.EnsureSuccessStatusCode();//失敗時拋錯誤異常，controll try catch
                 var isBool = await SaveFileAsync(response, saveFilePath, zipName, progress);
                 LogMessage.PrintMessage($"結束{DateTime.Now}", LogType.Information, nameof(DownloadZip));

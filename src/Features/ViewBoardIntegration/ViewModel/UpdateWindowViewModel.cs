@@ -212,6 +212,7 @@ public class UpdateWindowViewModel : ViewModelBase
 
     private async Task UpdateProgress()
     {
+        bool oldFolderMoved = false;
         try
         {
             await EnsureBinTempClearedAsync();
@@ -258,6 +259,7 @@ public class UpdateWindowViewModel : ViewModelBase
             if (Directory.Exists(PathProvider.AppPath)) // 有舊目錄先搬走，再搬新版
             {
                 await FileManager.RenameFolderAsync(PathProvider.AppPath, OldPath);
+                oldFolderMoved = true;
             }
 
             if (Directory.Exists(PathProvider.AppPath))
@@ -276,6 +278,8 @@ public class UpdateWindowViewModel : ViewModelBase
         catch (Exception ex)
         {
             FileManager.TryDeleteDirectoryRecursive(TempPath);
+            if (oldFolderMoved && !Directory.Exists(PathProvider.AppPath)) // 新版搬入失敗時還原舊目錄
+                await FileManager.RenameFolderAsync(OldPath, PathProvider.AppPath);
 
             LogMessage.PrintMessage(
                 $"[ViewBoardIntegration] 下載更新時發生例外: {ex.Message}\r\n{ex.StackTrace}",
