@@ -34,7 +34,6 @@ namespace ClassSwiftLauncher
 
         public static async Task<string> GetClassSwiftVersion()
         {
-            string version = string.Empty;
             try
             {
                
@@ -61,9 +60,9 @@ namespace ClassSwiftLauncher
                 LogMessage.PrintMessage($"下載檔案位置：{downloadPath} \n 儲存檔案位置：{saveFilePath} \n 壓縮檔名稱：{zipName}", LogType.Information, nameof(DownloadZip));
                 using var response = await DownloadFileAsync( downloadPath);
                 response.EnsureSuccessStatusCode();//失敗時拋錯誤異常，controll try catch
-                var isBool = await SaveFileAsync(response, saveFilePath, zipName, progress);
+                var isSaved = await SaveFileAsync(response, saveFilePath, zipName, progress);
                 LogMessage.PrintMessage($"結束{DateTime.Now}", LogType.Information, nameof(DownloadZip));
-                return isBool;
+                return isSaved;
             }
             catch (Exception ex)
             {
