@@ -36,8 +36,7 @@ namespace ClassSwiftLauncher
                         if (string.IsNullOrWhiteSpace(entryPathRaw))
                         {
                             extractedEntries++;
-                            var globalProgress = (float)extractedEntries / totalEntries * 100;
-                            progress?.Report(globalProgress);
+                            progress?.Report((float)extractedEntries / totalEntries * 100);
                             continue;
                         }
                         isSuccess &= ExtractEntry(destinationDirectory, entry, entryPathRaw);
@@ -233,11 +232,11 @@ namespace ClassSwiftLauncher
 
         }
 
-        public static void TryClearErrorFile(string zipFilePath)
+        public static void TryClearErrorFile(string folderPath)
         {
-            if (Directory.Exists(zipFilePath))
+            if (Directory.Exists(folderPath))
             {
-                Directory.Delete(zipFilePath, true);
+                Directory.Delete(folderPath, true);
             }
         }
 
