@@ -172,7 +172,7 @@ public class UpdateWindowViewModel : ViewModelBase
             }
 
             OwnerWindow.Show();
-            await UpdateProgress();
+            await DownloadAndInstall();
         }
         catch (Exception ex)
         {
@@ -180,7 +180,7 @@ public class UpdateWindowViewModel : ViewModelBase
                 $"[ViewBoardIntegration] 檢查版本時發生例外: {ex.Message}\r\n{ex.StackTrace}",
                 LogType.Error);
             OwnerWindow.Show();
-            await UpdateProgress();
+            await DownloadAndInstall();
         }
         finally
         {
@@ -210,7 +210,7 @@ public class UpdateWindowViewModel : ViewModelBase
             throw new IOException("無法清除暫存目錄，請關閉可能使用該目錄的程式後重試：" + TempPath);
     }
 
-    private async Task UpdateProgress()
+    private async Task DownloadAndInstall()
     {
         bool oldFolderMoved = false;
         try
@@ -231,7 +231,7 @@ public class UpdateWindowViewModel : ViewModelBase
             });
 
             UpdateProgressText = "Downloading latest version of ClassSwift...";
-            bool downloaded = await DownloadAndExtractZip(
+            bool downloaded = await DownloadZip(
                 PathProvider.S3FilePath,
                 TempPath,
                 PathProvider.ZipFileName,
@@ -295,7 +295,7 @@ public class UpdateWindowViewModel : ViewModelBase
         ProgressValue = currentProgress;
     }
 
-    private async Task<bool> DownloadAndExtractZip(
+    private async Task<bool> DownloadZip(
         string sourceUrl,
         string savePath,
         string fileName,
